@@ -102,7 +102,7 @@ namespace SelmeNix.Data
 				SelectFiles selectFiles = new SelectFiles();
 				if (selectFiles.GetFiles(mFileParams, strFilename, this.mFileExt))
 				{
-					browserSelectDlg = new BrowserSelectionDlg(this, mFileParams);
+					browserSelectDlg = CreateBrowserSelectDlg();
 					if (mFileParams.IsXML)
 						browserSelectDlg.ManualSelectKey = "SamplesID";
 
@@ -113,6 +113,11 @@ namespace SelmeNix.Data
 			}
 			else
 				return null;
+		}
+
+		protected virtual BrowserSelectionDlg CreateBrowserSelectDlg()
+		{
+			return new BrowserSelectionDlg(this, mFileParams);
 		}
 
 		public override DataSet GetBrowserData()

@@ -8,8 +8,6 @@ namespace SelmeNix.Data
 	using Sherpa.DataTierInterface;
 	using Infragistics.Win;
 	using Infragistics.Win.UltraWinGrid;
-	using Infragistics.Shared;
-	using Infragistics.Shared.Serialization;
 
 	/// <summary>
 	/// Sample browser dialog that adds the choice of treating single measurements as separate

@@ -7,8 +7,6 @@ using System.Collections;
 using Topos.ToposExceptions;
 using Sherpa.SherpaBSTier;
 using Sherpa.BSTierInterface;
-using Topos.DBConnection;
-using Topos.DBUtilities;
 using SelmeNix.Data;
 
 namespace SelmeNix.Data

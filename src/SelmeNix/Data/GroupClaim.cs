@@ -1,7 +1,4 @@
-using Sherpa.SherpaDataTier;
 using Sherpa.SherpaBSTier;
-using Topos.ToposDataTier;
-using Topos.ToposTypes;
 
 namespace SelmeNix.Data
 {

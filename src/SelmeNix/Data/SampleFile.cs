@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using System.Collections;
 using System.IO;
-using Welbeto.TPDataTier;
+using Topos.TPDataTier;
+using LocalTPDataTier;
 using Sherpa.SherpaBSTier;
 using Sherpa.DataTierInterface;
 using Sherpa.BSTierInterface;
@@ -43,9 +44,9 @@ namespace SelmeNix.Data
 		DataTable  mSplTbl;				// Table of sample specific data.
 		DataTable  mElemTbl;			// Table of element specific data.
 		DataTable  mSingleTbl;			// Table of single specific data.
-		MakeDataTable mSampleData;     	// Sample data pertaining to one sample.  This data adds a row to mSplTbl.
-		MakeDataTable mElemData;       	// Element data pertaining to one element.  This data adds a row to mElemTbl.
-		MakeDataTable mSingleData;     	// Sample data pertaining to one single.  This data adds a row to mSingleTbl.
+		MakeDataTbl mSampleData;     	// Sample data pertaining to one sample.  This data adds a row to mSplTbl.
+		MakeDataTbl mElemData;       	// Element data pertaining to one element.  This data adds a row to mElemTbl.
+		MakeDataTbl mSingleData;     	// Sample data pertaining to one single.  This data adds a row to mSingleTbl.
 
 		Hashtable mSampleNames;     	// Sample header names. These names are changed to database field names.
 		FileParams mFileParams;			// Parameters for reading the file: 
@@ -145,12 +146,12 @@ namespace SelmeNix.Data
 			{
 				mSplIDOrd = mSplTbl.Columns["SplID"].Ordinal;
 			}
-			mSampleData = new MakeDataTable(mSplTbl);
+			mSampleData = new MakeDataTbl(mSplTbl);
 		}
 
 		/// <summary>
-		/// MakeDataTable fills columns in the order they are declared, so the AddData calls in the
-		/// handlers must follow Element, Units, Flag, Result, SplID.
+		/// MakeDataTbl fills columns in the order they are declared, so the AddData calls in the
+		/// handlers must follow Element, Units, Result, Flag, SplID.
 		/// </summary>
 		private void BuildElemTbl(DataSet dataSet)
 		{
@@ -184,11 +185,11 @@ namespace SelmeNix.Data
 				mElemStdDevOrd = mElemTbl.Columns["StdDev"].Ordinal;
 				mElemRelStdDevOrd = mElemTbl.Columns["RelStdDev"].Ordinal;
 			}
-			mElemData = new MakeDataTable(mElemTbl);
+			mElemData = new MakeDataTbl(mElemTbl);
 			mElemData.AddCol("Element", "System.String", false);
 			mElemData.AddCol("Units", "System.String", false);
-			mElemData.AddCol("Flag", "System.String", false);
 			mElemData.AddCol("Result", "System.Double", false);
+			mElemData.AddCol("Flag", "System.String", false);
 			mElemData.AddCol("SplID", "System.Int32", false);
 		}
 
@@ -213,11 +214,11 @@ namespace SelmeNix.Data
 			}
 			// The AddData calls for singles must follow this column order, ending with SingleNum
 			// and then ElemID.
-			mSingleData = new MakeDataTable(mSingleTbl);
+			mSingleData = new MakeDataTbl(mSingleTbl);
 			mSingleData.AddCol("Element", "System.String", false);
 			mSingleData.AddCol("Units", "System.String", false);
-			mSingleData.AddCol("Flag", "System.String", false);
 			mSingleData.AddCol("Result", "System.Double", false);
+			mSingleData.AddCol("Flag", "System.String", false);
 			mSingleData.AddCol("SingleNum", "System.Int32", false);
 			mSingleData.AddCol("ElemID", "System.Int32", false);
 		}
@@ -242,7 +243,7 @@ namespace SelmeNix.Data
 						{
 							isSmplHead = true;
 							mSmplTokenCnt = 0;
-							mSampleData = new MakeDataTable(mSplTbl);
+							mSampleData = new MakeDataTbl(mSplTbl);
 							mElemName.Clear();
 							mTypeTokenCnt = CurrentToken;
 							isSmplHead = true;
@@ -354,12 +355,12 @@ namespace SelmeNix.Data
 							else if (cleanToken == "StdDev")
 							{
 								mSampleType = SampleType.StdDev;
-								SkipToken(mSmplTokenCnt);        // Skip the sample info columns on these lines.
+								SkipToken(mSmplTokenCnt -1);        // Skip the sample info columns on these lines.
 							}
 							else if (cleanToken == "RelStdDev")
 							{
 								mSampleType = SampleType.RelStdDev;
-								SkipToken(mSmplTokenCnt);        // Skip the sample info columns on these lines.
+								SkipToken(mSmplTokenCnt -1);        // Skip the sample info columns on these lines.
 							}
 						}
 
@@ -419,8 +420,7 @@ namespace SelmeNix.Data
 							if (nxtToken != null)
 							{
 								// The token after each value is read as a flag. When it is empty,
-								// no flag is added, and the sample reference then lands in the
-								// next column that MakeDataTable fills.
+								// the Flag column is skipped.
 								cleanToken = nxtToken.Trim().Replace(',', '.');
 							}
 							else
@@ -429,6 +429,8 @@ namespace SelmeNix.Data
 							{
 								mElemData.AddData(cleanToken);		// Add the flag.
 							}
+							else
+								mElemData.SkipCol();				// No flag.
 							// Use the mSampleID as the Sample reference for all elements.
 							mElemData.AddData((double)mSampleID);	// Add the sample reference ID.
 							// When a display order applies, rows are only collected here and added
@@ -475,6 +477,8 @@ namespace SelmeNix.Data
 							{
 								mSingleData.AddData(cleanToken);		// Add the flag.
 							}
+							else
+								mSingleData.SkipCol();				// No flag.
 							mSingleData.AddData((double)mSingleNum);	// Add the single.
 							mSingleData.AddData((double)elemRowID);	// Add the element ID.
 							if (mElemOrder.IsApplyElemOrder)
@@ -506,13 +510,8 @@ namespace SelmeNix.Data
 							if (obj != null)
 							{
 								elemRow = (DataRow)obj;
+								cleanToken = cleanToken.Replace(',', '.');	// The value; its flag token is passed over.
 								nxtToken = GetToken();
-								if (nxtToken != null)
-								{
-									cleanToken = nxtToken.Trim().Replace(',', '.');
-								}
-								else
-									cleanToken = "";
 								if (cleanToken != "" && elemRow != null)
 								{
 									if (mSampleType == SampleType.StdDev)
@@ -625,6 +624,8 @@ namespace SelmeNix.Data
 						{
 							mElemData.AddData(cleanToken);
 						}
+						else
+							mElemData.SkipCol();
 						// Use the mSampleID as the Sample reference for all elements.
 						mElemData.AddData((double)mSampleID);
 						if (mElemOrder.IsApplyElemOrder)
@@ -832,11 +833,10 @@ namespace SelmeNix.Data
 				lin = GetLine();
 				while(!IsEndOfFile && nxtSmplIdx < mFileParams.SampleIDs.Count)
 				{
-					// The line count advances even for empty lines here, unlike the other readers,
-					// which count only non-empty lines.
-					++mFileParams.LineCnt;
+					// Only non-empty lines are counted, as in the other readers.
 					if (lin != null && lin != "")
 					{
+						++mFileParams.LineCnt;
 						nxtSmplID = (int)mFileParams.SampleIDs[nxtSmplIdx];
 						// Check for end of data curated by user.
 						if (nxtSmplID > endOfFileLine && endOfFileLine != -1)
@@ -851,6 +851,7 @@ namespace SelmeNix.Data
 							if (nxtSglID == -1)
 							{
 								nxtSmplIdx++;
+								--mFileParams.LineCnt;		// The line stays current and is counted again.
 								continue;
 							}
 						}
@@ -893,6 +894,8 @@ namespace SelmeNix.Data
 							}
 						}
 					}
+					else
+						lin = GetLine();
 				}
 			}
 			catch (DataTierEndOfFile ex)
