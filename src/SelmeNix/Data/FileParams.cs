@@ -43,11 +43,11 @@ namespace SelmeNix.Data
 		// Deserialize Constructor
 		protected FileParams(SerializationInfo info, StreamingContext ctxt) : base (info, ctxt)
 		{
-			// The lists are rebuilt empty because their contents are not part of the serialized
-			// data.
-			mFileList = new ArrayList();
-			mTypeList = new ArrayList();			
-			mEOFLineCnt = new Hashtable();
+			// The file list and what browsing found in it are kept, so a reopened session can requery.
+			mFileList = (ArrayList) info.GetValue("FileList", typeof(ArrayList));
+			mTypeList = (ArrayList) info.GetValue("TypeList", typeof(ArrayList));
+			mEOFLineCnt = (Hashtable) info.GetValue("EOFLineCnt", typeof(Hashtable));
+			mIsXML = info.GetBoolean("IsXML");
 		}
 
 		// ** Event **
@@ -56,6 +56,10 @@ namespace SelmeNix.Data
 		public override void GetObjectData(SerializationInfo info, StreamingContext ctxt) 
 		{
 			base.GetObjectData(info, ctxt);
+			info.AddValue("FileList", mFileList);
+			info.AddValue("TypeList", mTypeList);
+			info.AddValue("EOFLineCnt", mEOFLineCnt);
+			info.AddValue("IsXML", mIsXML);
 		}
 		
 				
