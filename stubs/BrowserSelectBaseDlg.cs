@@ -63,9 +63,11 @@ namespace Sherpa.SherpaBSTier
 			btnDeselectAll.Size = new Size(100, 24);
 			btnDeselectAll.Click += delegate { SelectRows(false); };
 			btnOK.Text = "OK";
+			btnOK.Name = "btnOK";
 			btnOK.Location = new Point(772, 8);
 			btnOK.Click += delegate { DialogResult = DialogResult.OK; InitToBrowserParam(); Close(); };
 			btnCancel.Text = "Cancel";
+			btnCancel.Name = "btnCancel";
 			btnCancel.Location = new Point(860, 8);
 			btnCancel.Click += delegate { DialogResult = DialogResult.Cancel; Close(); };
 			panelButtons.Dock = DockStyle.Bottom;

@@ -73,9 +73,9 @@ namespace SelmeNix.Data
                         fileParams.FileListAdd(fileFull);// save in a list of FileInfo
                     }
                     fileParams.FileListSort();
-                    // The first file after sorting sets the default extension, including its
-                    // leading dot, e.g. ".ADE".
-                    fileParams.DefaultConnExt = Path.GetExtension((string)fileParams.GetFileList[0]);
+                    // The first file after sorting sets the default extension, without its
+                    // leading dot, e.g. "ADE", as the filter choice above compares it.
+                    fileParams.DefaultConnExt = Path.GetExtension((string)fileParams.GetFileList[0]).TrimStart('.');
 
                     retVal = true;
                 }
