@@ -5,7 +5,9 @@ using SelmeNix.Data;
 using Sherpa.SherpaBSTier;
 using Topos.DatabaseTypes;
 using Topos.Globals;
+using Topos.TPDataTier;
 using Topos.ToposExceptions;
+using LocalTPDataTier;
 using Xunit;
 using static Tests.Helpers;
 
@@ -176,6 +178,36 @@ namespace Tests
 			Assert.Equal(2, fileParams.GetNextType(out type2, 1));
 			Assert.Equal("Header_2", type2);
 			Assert.Equal(-1, fileParams.GetNextType(out type2, 6));
+		}
+
+		[Fact]
+		public void MakeDataTblFillsInColumnOrderOrByName()
+		{
+			DataTable table = new DataTable("T");
+			MakeDataTbl sequential = new MakeDataTbl(table);
+			sequential.AddCol("Name", "System.String", true);
+			sequential.AddCol("Flag", "System.String", true);
+			sequential.AddCol("Value", "System.Double", true);
+			sequential.NewRecord();
+			sequential.AddData("Fe");
+			sequential.SkipCol();
+			sequential.AddData(1.5);
+			Assert.Throws<DataTierException>(() => sequential.AddData("past the last column"));
+			sequential.NewRecordEnd();
+			sequential.NewRecord();
+			sequential.NewRecordEnd();
+			Assert.Equal(new object[] { "Fe", System.DBNull.Value, 1.5 }, table.Rows.Cast<DataRow>().Single().ItemArray);
+			Assert.Throws<DataTierException>(() => sequential.AddCol(null, "System.String", true));
+			Assert.Throws<DataTierException>(() => sequential.FindAddCol("Name", "System.String", true));
+
+			MakeDataTbl byName = new MakeDataTbl(table, true);
+			byName.NewRecord();
+			byName.AddData(byName.FindAddCol(" Sample No ", "System.String", true), "S1");
+			byName.AddData(byName.FindAddCol("Value", "System.Double", true), "2.5");
+			byName.NewRecordEnd();
+			Assert.Equal("S1", table.Rows[1]["Sample_No"]);
+			Assert.Equal(2.5, table.Rows[1]["Value"]);
+			Assert.Throws<DataTierException>(() => byName.AddData("Missing", "x"));
 		}
 	}
 }
