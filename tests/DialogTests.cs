@@ -81,6 +81,7 @@ namespace Tests
 			});
 			Assert.True(selectFiles.GetFiles(fileParams, Path.Combine(dir, "a.ADE"), "ADE"));
 			Assert.Contains("SELMENIX Average Result Files (*.ADE) ", filters);
+			Assert.Contains(Path.GetFileName(dir), filters);
 			Assert.Equal(new object[] { Path.Combine(dir, "b.ADE"), Path.Combine(dir, "a.ADE") }, fileParams.GetFileList.ToArray());
 			Assert.True(selectFiles.GetStatus());
 
