@@ -219,12 +219,6 @@ namespace Sherpa.SherpaBSTier
 		/// <summary>The monitor that the host hands in for the monitor data type.</summary>
 		public IMonitorBrowser MonitorBrowser { get; set; }
 
-		public AcquisitionType Acquisition
-		{
-			get { return mAcquisitionType; }
-			set { mAcquisitionType = value; }
-		}
-
 		public void Connect(DBConnection dbCon)
 		{
 			EstablishProvider(dbCon);
