@@ -415,7 +415,7 @@ namespace SelmeNix.Data
 							++cntr;
 							mElemData.AddData(elem.mElemName);		// Add the element name.
 							mElemData.AddData(elem.mUnits);			// Add the element units.
-							mElemData.AddData(cleanToken);			// Add the value.
+							mElemData.AddData(cleanToken.Replace(',', '.'));			// Add the value.
 							nxtToken = GetToken();					// Is a flag of "<>" present.
 							if (nxtToken != null)
 							{
@@ -465,7 +465,7 @@ namespace SelmeNix.Data
 							++cntr;
 							mSingleData.AddData(elem.mElemName);	// Add the element name.
 							mSingleData.AddData(elem.mUnits);		// Add the element units.
-							mSingleData.AddData(cleanToken);		// Add the value.
+							mSingleData.AddData(cleanToken.Replace(',', '.'));		// Add the value.
 							nxtToken = GetToken();				// Is a flag of "<>" present.
 							if (nxtToken != null)
 							{
@@ -612,7 +612,7 @@ namespace SelmeNix.Data
 						mElemData.NewRecord();
 						mElemData.AddData(elem.mElemName);
 						mElemData.AddData(elem.mUnits);
-						mElemData.AddData(cleanToken);
+						mElemData.AddData(cleanToken.Replace(',', '.'));
 						nxtToken = GetToken();
 						if (nxtToken != null)
 						{
