@@ -80,12 +80,13 @@ namespace Tests
 			FileParams fileParams;
 			DataSet browser;
 			BSTier bsTier = Browse("ADE", out fileParams, out browser, "a.ADE", "b.ADE");
-			Select(fileParams, 5, 10, 17, 19);
+			Select(fileParams, 5, 10, 15, 17, 19);	// 15 is a single: repeat mode passes it over.
 			fileParams.SingleType = SampleBrowserParam.SingleTypeEnum.SingleAsRepeat;
 			DataSet session = bsTier.GetSessionData(AcquisitionType.NORMAL);
 
 			DataTable samples = session.Tables["Samples"], elements = session.Tables["Elements"];
 			Assert.Equal(new object[] { "S1", "S2", "S3", "S4" }, Column(samples, "SampleName"));
+			Assert.Equal(new object[] { 1.2, 0.6, 0.011 }, samples.Rows[0].GetChildRows("Elements").Select(r => r["Result"]));
 			Assert.Equal(new object[] { 0.14, 0.15, 0.0014, 0.24, 0.25, 0.0024, 0.34, 0.35, 0.0034 }, Column(elements, "StdDev").Take(9));
 			Assert.Equal(new object[] { 11.7, 23.6, 12.9 }, Column(elements, "RelStdDev").Take(3));
 			Assert.Equal(System.DBNull.Value, elements.Rows[6]["RelStdDev"]);
@@ -155,11 +156,19 @@ namespace Tests
 
 			bsTier = Connect("Samples File", "ADE", Data("a.ADE"), out fileParams);
 			stream.Position = 0;
-			bsTier.OpenSetupParams(stream);
+			FileParams reopened = (FileParams)bsTier.OpenSetupParams(stream);
+			Assert.Equal(new object[] { Data("b.ADE"), 19 }, new object[] { reopened.Filename, reopened.LineCnt });
 			DataSet session = bsTier.GetSessionData(AcquisitionType.NORMAL);
 			Assert.Equal(new object[] { "S2", "S3" }, Column(session.Tables["Samples"], "SampleName"));
 			Assert.Equal(12, session.Tables["Singles"].Rows.Count);
 			Assert.Throws<BSTierException>(() => bsTier.OpenSetupParams(new MemoryStream(new byte[] { 1, 2, 3 })));
+
+			// A type that the parameters don't hold is refused, not created.
+			reopened.GetFileList.Add(new System.Version(1, 0));
+			stream = new MemoryStream();
+			reopened.Save(stream);
+			stream.Position = 0;
+			Assert.Throws<BSTierException>(() => bsTier.OpenSetupParams(stream));
 		}
 
 		[Fact]

@@ -70,6 +70,7 @@ namespace SelmeNix.Data
 			try 
 			{
 				BinaryFormatter binFormatter = new BinaryFormatter();
+				binFormatter.Binder = new FileParamsBinder();
 				this.mFileParams = (FileParams)binFormatter.Deserialize(stream);
 				this.mISetupParams = mFileParams;
 				if (mFileParams == null)

@@ -43,11 +43,16 @@ namespace SelmeNix.Data
 		// Deserialize Constructor
 		protected FileParams(SerializationInfo info, StreamingContext ctxt) : base (info, ctxt)
 		{
-			// The file list and what browsing found in it are kept, so a reopened session can requery.
+			// The file list and what browsing found in it are kept, so a reopened session can requery;
+			// so are the file, root path, line count and sample index last used.
 			mFileList = (ArrayList) info.GetValue("FileList", typeof(ArrayList));
 			mTypeList = (ArrayList) info.GetValue("TypeList", typeof(ArrayList));
 			mEOFLineCnt = (Hashtable) info.GetValue("EOFLineCnt", typeof(Hashtable));
 			mIsXML = info.GetBoolean("IsXML");
+			mFilename = info.GetString("Filename");
+			mRootPath = info.GetString("RootPath");
+			mLineCnt = info.GetInt32("LineCnt");
+			mSampleIdx = info.GetInt32("SampleIdx");
 		}
 
 		// ** Event **
@@ -60,6 +65,10 @@ namespace SelmeNix.Data
 			info.AddValue("TypeList", mTypeList);
 			info.AddValue("EOFLineCnt", mEOFLineCnt);
 			info.AddValue("IsXML", mIsXML);
+			info.AddValue("Filename", mFilename);
+			info.AddValue("RootPath", mRootPath);
+			info.AddValue("LineCnt", mLineCnt);
+			info.AddValue("SampleIdx", mSampleIdx);
 		}
 		
 				
@@ -426,5 +435,28 @@ namespace SelmeNix.Data
 				throw serverEx;
 			}
 		}      	
+	}
+
+	/// <summary>
+	/// Lets a saved parameters stream create only the types that the parameters hold.
+	/// </summary>
+	public class FileParamsBinder : SerializationBinder
+	{
+		static readonly Type[] mTypes = { typeof(FileParams), typeof(MonitorBrowserParam), typeof(ColFilterList),
+			typeof(ElementSelect), typeof(ElementOrder), typeof(SampleBrowserParam.SingleTypeEnum),
+			typeof(ArrayList), typeof(Hashtable) };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			foreach (Type type in mTypes)
+			{
+				if (type.FullName == typeName)
+				{
+					return type;
+				}
+			}
+
+			throw new SerializationException("Type not allowed in Query Parameters: " + typeName);
+		}
 	}
 }

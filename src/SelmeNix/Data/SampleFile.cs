@@ -868,7 +868,7 @@ namespace SelmeNix.Data
 						{
 							throw new DataTierException(string.Format("File parsing error: File - '{0}' \n " +
 									"The header could not be found for sample at line - '{1}'",
-									Connection, mStartingLineCnt - nxtSmplID));
+									Connection, nxtSmplID));
 						}
 						// Compare the next header with the last header.  Write it if they differ.
 						if (lastHdr != nxtHdr)
