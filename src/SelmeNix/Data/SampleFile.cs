@@ -52,7 +52,6 @@ namespace SelmeNix.Data
 		FileParams mFileParams;			// Parameters for reading the file: 
 										// mLineCnt     is the line count for the file.  Line count starts at 1.
 										// Type;LineCnt is per sample type and line count where found in the file.
-		int mStartingLineCnt;			// Saved connection LineCnt.
 
 		// Element selection among spectra.
 		ElementSelect  mElemSelect;		// Used when the user selects element subsets an/or element order.
@@ -246,7 +245,6 @@ namespace SelmeNix.Data
 							mSampleData = new MakeDataTbl(mSplTbl);
 							mElemName.Clear();
 							mTypeTokenCnt = CurrentToken;
-							isSmplHead = true;
 						}
 						else if(cleanToken == "Header_2")
 						{
@@ -432,7 +430,7 @@ namespace SelmeNix.Data
 							else
 								mElemData.SkipCol();				// No flag.
 							// Use the mSampleID as the Sample reference for all elements.
-							mElemData.AddData((double)mSampleID);	// Add the sample reference ID.
+							mElemData.AddData(mSampleID);	// Add the sample reference ID.
 							// When a display order applies, rows are only collected here and added
 							// to the table later in display order. Adding them now would fix the
 							// file order instead.
@@ -479,8 +477,8 @@ namespace SelmeNix.Data
 							}
 							else
 								mSingleData.SkipCol();				// No flag.
-							mSingleData.AddData((double)mSingleNum);	// Add the single.
-							mSingleData.AddData((double)elemRowID);	// Add the element ID.
+							mSingleData.AddData(mSingleNum);	// Add the single.
+							mSingleData.AddData(elemRowID);	// Add the element ID.
 							if (mElemOrder.IsApplyElemOrder)
 							{
 								mSingleDataRows.Add(elem.mElemName, mSingleData.GetRow);
@@ -587,7 +585,7 @@ namespace SelmeNix.Data
 						{
 							// In browse mode, the line count is saved so the sample can be found
 							// again on import. Element data is not read, so the loop stops here.
-							mSampleData.AddData((double)mFileParams.LineCnt);
+							mSampleData.AddData(mFileParams.LineCnt);
 							mSampleData.NewRecordEnd();
 							mSampleID = (int)mSplTbl.Rows[mSplTbl.Rows.Count - 1][mSplIDOrd];
 							break;
@@ -627,7 +625,7 @@ namespace SelmeNix.Data
 						else
 							mElemData.SkipCol();
 						// Use the mSampleID as the Sample reference for all elements.
-						mElemData.AddData((double)mSampleID);
+						mElemData.AddData(mSampleID);
 						if (mElemOrder.IsApplyElemOrder)
 						{
 							mElemDataRows.Add(elem.mElemName, mElemData.GetRow);
@@ -822,7 +820,6 @@ namespace SelmeNix.Data
 			try
 			{
 				Open();
-				mStartingLineCnt = mFileParams.LineCnt;
 				BuildSamplesTbl(dataSet, isBrowser);
 				BuildElemTbl(dataSet);
 				if (mFileParams.SingleType == SampleBrowserParam.SingleTypeEnum.SingleAsRepeat)
@@ -1026,8 +1023,8 @@ namespace SelmeNix.Data
 		/// <summary>
 		/// Used to find the first entry for a line number sample, or for a single.
 		/// </summary>
-		/// <param name="nextsSmplID">The sample line number to find.</param>
-		public void FindSingleAsSampleLine(int nextsSmplID)
+		/// <param name="nextSmplID">The sample line number to find.</param>
+		public void FindSingleAsSampleLine(int nextSmplID)
 		{
 			bool isBrowser = false;
 
@@ -1035,7 +1032,7 @@ namespace SelmeNix.Data
 			{
 				string lin;
 				// Find matching search ID.
-				if (mFileParams.LineCnt == nextsSmplID)
+				if (mFileParams.LineCnt == nextSmplID)
 				{
 					Tokenize("[\t]");
 					string nxtTkn = GetToken();
@@ -1067,14 +1064,14 @@ namespace SelmeNix.Data
 		/// <summary>
 		/// Used to find single entries that are now to be treated as a repeated average ('Single', 'StdDev', 'RelStdDev', 'Single', ...).
 		/// </summary>
-		/// <param name="nextsSmplID">Ending line number, in this case the next header mark, to end finding repeated entries.</param>
+		/// <param name="nextSmplID">Ending line number, in this case the next header mark, to end finding repeated entries.</param>
 		/// <param name="firstSingleID">Starting line number to process repeated entries.</param>
-		public void FindSingleAsRepeatLines(int nextsSmplID, int firstSingleID)
+		public void FindSingleAsRepeatLines(int nextSmplID, int firstSingleID)
 		{
 			while(!IsEndOfFile)
 			{
 				// Find matching search ID.
-				if (mFileParams.LineCnt >= firstSingleID && mFileParams.LineCnt <= nextsSmplID)
+				if (mFileParams.LineCnt >= firstSingleID && mFileParams.LineCnt <= nextSmplID)
 				{
 					Tokenize("[\t]");
 					string nxtTkn = GetToken();
@@ -1091,11 +1088,11 @@ namespace SelmeNix.Data
 									"found a header at line - '{1}' when a Average or Single sample type was expected",
 									Connection, LineNum));
 						}
-						if (mFileParams.LineCnt == nextsSmplID)
+						if (mFileParams.LineCnt == nextSmplID)
 						{
 							string hdrTyp;
-							nextsSmplID = mFileParams.GetNextType(out hdrTyp, nextsSmplID);
-							if (nextsSmplID == -1) break;
+							nextSmplID = mFileParams.GetNextType(out hdrTyp, nextSmplID);
+							if (nextSmplID == -1) break;
 							// The run ends at the first line that is not a deviation line.
 							if(hdrTyp != "StdDev" && hdrTyp != "RelStdDev")
 							{
