@@ -8,22 +8,20 @@ using Sherpa.BSTierInterface;
 namespace SelmeNix.Data
 {
 	/// <summary>
-	/// This class take care of file archation.
+	/// This class takes care of file archiving.
 	/// </summary>
 	public class FileArchive
 	{
 		private string mLastCreatedFileName;
 		
-		private DateTime mLastCreatedDataTime;
+		private DateTime mLastCreatedDateTime;
 		
-		private string mFileToArchive;
-
 		private MonitorFileParams mMonitorFileParams;
 
 		public FileArchive() 
 		{
 			mLastCreatedFileName = null;
-			mLastCreatedDataTime = new System.DateTime(2010,1,1);
+			mLastCreatedDateTime = new System.DateTime(2010,1,1);
 		}
 
 		/// <summary>
@@ -31,7 +29,7 @@ namespace SelmeNix.Data
 		/// </summary>
 		private void Archive(string fileToArchive)
 		{
-			DateTime cDiff = DateTime.Now;
+			DateTime newFileTime = DateTime.Now;
 		
 			// After construction or a params update there is no current file, so the first archive
 			// always starts a new one.
@@ -51,24 +49,24 @@ namespace SelmeNix.Data
 				}
 				else if (mMonitorFileParams.NewArchFilename_Rate == MonitorFileParams.NewArchFilenameRate.perHour)
 				{
-					cDiff = mLastCreatedDataTime.AddHours(1);
+					newFileTime = mLastCreatedDateTime.AddHours(1);
 				}
 				else if (mMonitorFileParams.NewArchFilename_Rate == MonitorFileParams.NewArchFilenameRate.perDay)
 				{
-					cDiff = mLastCreatedDataTime.AddDays(1);
+					newFileTime = mLastCreatedDateTime.AddDays(1);
 				}
 				else if (mMonitorFileParams.NewArchFilename_Rate == MonitorFileParams.NewArchFilenameRate.perWeek)
 				{
-					cDiff = mLastCreatedDataTime.AddDays(7);
+					newFileTime = mLastCreatedDateTime.AddDays(7);
 				}
 				else if (mMonitorFileParams.NewArchFilename_Rate == MonitorFileParams.NewArchFilenameRate.perMonth)
 				{
-					cDiff = mLastCreatedDataTime.AddMonths(1);
+					newFileTime = mLastCreatedDateTime.AddMonths(1);
 				}
 			
-				// A rate not listed above leaves cDiff at now, and the comparison is then
+				// A rate not listed above leaves newFileTime at now, and the comparison is then
 				// practically always true, so a new file is started.
-				if (DateTime.Now.CompareTo(cDiff) > 0)
+				if (DateTime.Now.CompareTo(newFileTime) > 0)
 				{
 					SaveNewFile(fileToArchive);
 					return;
@@ -97,14 +95,14 @@ namespace SelmeNix.Data
 					File.Copy(fileToArchive, archFilename);
 
 					mLastCreatedFileName = archFilename;
-					mLastCreatedDataTime  = DateTime.Now;
+					mLastCreatedDateTime  = DateTime.Now;
 				}
 				else if (mLastCreatedFileName == null)
 				{
 					// Store the data in last created filename if we
 					// are restarting and the file already exist.
 					mLastCreatedFileName = archFilename;					
-					mLastCreatedDataTime = File.GetCreationTime(archFilename);
+					mLastCreatedDateTime = File.GetCreationTime(archFilename);
 
 					// This will check is we can append to the filename.
 					this.Archive(fileToArchive);
@@ -115,16 +113,14 @@ namespace SelmeNix.Data
                                                   "The DateTime filename qualifier might not be unique enough for the " +
                                                   "Create New File Frequency rate (e.g. for file DateTime format '_yyyMMdd' you need to select " +
                                                   "at least a new file frequency of 'perDay'.  New file frequency 'perHour' will fail.)", archFilename);
-					Topos.ToposExceptions.ToposException toposEx = new Topos.ToposExceptions.BSTierException(exMess);
-					throw toposEx;
+					throw new Topos.ToposExceptions.BSTierException(exMess);
 
 				}
 			}
 			catch (System.SystemException SysEx)
 			{
 				string exMess = String.Format("Archive Failure. Failed archiving File - {0} to File - {1}", fileToArchive ,archFilename);
-				Topos.ToposExceptions.ToposException toposEx = new Topos.ToposExceptions.BSTierException(exMess, SysEx);
-				throw toposEx;
+				throw new Topos.ToposExceptions.BSTierException(exMess, SysEx);
 			}
 		}
 		
@@ -145,8 +141,7 @@ namespace SelmeNix.Data
 			}
 			catch (System.SystemException SysEx)
 			{
-				Topos.ToposExceptions.ToposException toposEx = new Topos.ToposExceptions.BSTierException("Archive Failure. Failed reading file data to archive - " + fileToArchive, SysEx);
-				throw toposEx;
+				throw new Topos.ToposExceptions.BSTierException("Archive Failure. Failed reading file data to archive - " + fileToArchive, SysEx);
 			}
 
 			try
@@ -205,7 +200,7 @@ namespace SelmeNix.Data
 			mLastCreatedFileName = null;
 			// Resetting the last file means the next archive under the new settings starts a new
 			// file.
-			mLastCreatedDataTime = new System.DateTime(2010,1,1);
+			mLastCreatedDateTime = new System.DateTime(2010,1,1);
 		}
 
 		public void ArchiveFile(string fileToArchive)
@@ -213,8 +208,7 @@ namespace SelmeNix.Data
 			// Does nothing until params are set and archiving is on.
 			if (mMonitorFileParams != null && mMonitorFileParams.IsArchive)
 			{
-				mFileToArchive = fileToArchive;
-				Archive(mFileToArchive);
+				Archive(fileToArchive);
 			}
 		}
 		//

@@ -309,21 +309,15 @@ namespace SelmeNix.Data
 			}
 			catch (System.Runtime.Serialization.SerializationException SerEx)
 			{
-				string exMess = "Failed Saving Session Query params";
-				BSTierException serverEx = new BSTierException(exMess, SerEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query params", SerEx);
 			}
 			catch (System.Reflection.TargetInvocationException TIEx)
 			{
-				string exMess = "Failed Saving Session Query params";
-				BSTierException serverEx = new BSTierException(exMess, TIEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query params", TIEx);
 			}
 			catch (System.SystemException SysEx)
 			{
-				string exMess = "Failed Saving Session Query Params";
-				BSTierException serverEx = new BSTierException(exMess, SysEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query Params", SysEx);
 			}
 		}   
 	}
@@ -418,21 +412,15 @@ namespace SelmeNix.Data
 			}
 			catch (System.Runtime.Serialization.SerializationException SerEx)
 			{
-				string exMess = "Failed Saving Session Query params";
-				BSTierException serverEx = new BSTierException(exMess, SerEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query params", SerEx);
 			}
 			catch (System.Reflection.TargetInvocationException TIEx)
 			{
-				string exMess = "Failed Saving Session Query params";
-				BSTierException serverEx = new BSTierException(exMess, TIEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query params", TIEx);
 			}
 			catch (System.SystemException SysEx)
 			{
-				string exMess = "Failed Saving Session Query Params";
-				BSTierException serverEx = new BSTierException(exMess, SysEx);
-				throw serverEx;
+				throw new BSTierException("Failed Saving Session Query Params", SysEx);
 			}
 		}      	
 	}

@@ -6,8 +6,6 @@ namespace SelmeNix.Data
 {
 	public class ProviderFile : ProviderFileTxt
 	{
-		IGetData iGetData;
-		
 		public ProviderFile()
 		{
 		}
@@ -24,7 +22,7 @@ namespace SelmeNix.Data
 		{
 			if (base.Connection != null)
 			{
-				iGetData =  new SampleFile(base.Connection);
+				IGetData iGetData = new SampleFile(base.Connection);
 				iGetData.RestrictConnectionErrorMsg = base.IsCriticalEncryption;
 				return iGetData;
 			}
@@ -36,7 +34,7 @@ namespace SelmeNix.Data
 		{
 			if (base.Connection != null)
 			{
-				iGetData =  new SampleXMLFileSess(base.Connection);
+				IGetData iGetData = new SampleXMLFileSess(base.Connection);
 				iGetData.RestrictConnectionErrorMsg = base.IsCriticalEncryption;
 				return iGetData;
 			}
