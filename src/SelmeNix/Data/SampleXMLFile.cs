@@ -269,7 +269,7 @@ namespace SelmeNix.Data
 				mReader.WhitespaceHandling = WhitespaceHandling.None;
 				bool OKtoContinue = true;
 	
-				while (mReader.Read() && (OKtoContinue != false)) 
+				while (mReader.Read() && OKtoContinue) 
 				{
 					if ((mReader.IsStartElement()) && (!mReader.IsEmptyElement) && (mReader.Name == "SampleResults"))
 					{

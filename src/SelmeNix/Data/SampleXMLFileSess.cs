@@ -2,7 +2,7 @@ using System.Data;
 
 namespace SelmeNix.Data
 {
-    #region SampleXMLFile Class
+    #region SampleXMLFileSess Class
 
     /// <summary>
     /// Data source for sample result files, used both to fill the browser grid and to load a
